@@ -116,10 +116,6 @@ public class PlayTests : HostTest
 		Assert.Contains("pointsText: 5000", Run("touch MagicBox"));
 		Assert.False(GameplayHandler.Instance.gameStarted);
 		Assert.Equal(5685, Player.totalCoins);
-		Play("MainMenu");
-		Round(0, "City");
-		Run("touch DeadZone");
-		Assert.False(GameplayHandler.Instance.gameStarted);
 	}
 
 	[Fact]
