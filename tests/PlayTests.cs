@@ -13,7 +13,7 @@ public class PlayTests : HostTest
 	{
 		string screen = Round(1, "Highway");
 		Assert.Equal("Sedan(Clone)", Player.name);
-		Assert.Equal(new Vector3(0, 0.75f, 0).ToString(), Player.transform.position.ToString());
+		Assert.Equal(0, Vector3.Distance(new Vector3(0, 0.75f, 0), Player.transform.position), 3);
 		Assert.Equal(GameplayHandler.GameType.highwayMode, GameplayHandler.Instance._gameType);
 		Assert.Contains("- platform02", screen);
 		Assert.DoesNotContain("- tiltInfo", screen);
@@ -159,7 +159,7 @@ public class PlayTests : HostTest
 		Round(0, "City");
 		Run("drive 80", "wait 1");
 		Play("ResetCar");
-		Assert.Equal(new Vector3(0, 2, 0).ToString(), Player.transform.position.ToString());
+		Assert.Equal(0, Vector3.Distance(new Vector3(0, 2, 0), Player.transform.position), 3);
 		Assert.Equal(0, Player.GetComponent<Rigidbody>().velocity.magnitude);
 	}
 
@@ -224,6 +224,6 @@ public class PlayTests : HostTest
 	public void CentreOfMassComesFromItsMarker()
 	{
 		Round(0, "City");
-		Assert.Equal(new Vector3(0, -0.1f, 0.2f).ToString(), Player.GetComponent<Rigidbody>().centerOfMass.ToString());
+		Assert.Equal(0, Vector3.Distance(new Vector3(0, -0.1f, 0.2f), Player.GetComponent<Rigidbody>().centerOfMass), 3);
 	}
 }
