@@ -204,7 +204,9 @@ public class PlayTests : HostTest
 		Run("wait 19.5");
 		Assert.True(ambient.wolf.isPlaying);
 		Assert.False(ambient.owl.isPlaying);
-		Run("wait 8");
+		Run("wait 1");
+		Assert.False(ambient.wolf.isPlaying);
+		Run("wait 7");
 		Assert.False(ambient.wolf.isPlaying);
 		Assert.True(ambient.owl.isPlaying);
 	}
