@@ -42,7 +42,7 @@ public class GameplayHandler : MonoBehaviour
 		Time.timeScale = 1;
 		_gameType = (GameType)PlayerPrefs.GetInt("ModeIndex");
 
-		GameObject player = Instantiate(PlayerVehicles.Instance.vehicles[PlayerPrefs.GetInt("SelectedVehicleIndex")].vehicle, spawnPoint.position, spawnPoint.rotation) as GameObject;
+		GameObject player = Instantiate(PlayerVehicles.Instance.vehicles[PlayerPrefs.GetInt("SelectedVehicleIndex")].vehicle, spawnPoint.position, spawnPoint.rotation);
 
 		if (OnPlayerSpawned != null)
 			OnPlayerSpawned(player.GetComponent<PlayerHandler>());

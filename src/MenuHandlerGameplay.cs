@@ -169,8 +169,6 @@ public class MenuHandlerGameplay : MonoBehaviour
 
 	public void OptionsMenu()
 	{
-		AudioSource[] audios = FindObjectsOfType<AudioSource>();
-
 		if (optionsMenuOn == false)
 		{
 			EnableMenu(optionsMenu);

@@ -114,7 +114,7 @@ public class MenuHandlerMainMenu : MonoBehaviour
 		// equals the vehicles array index. DisableController is sent without requiring a receiver,
 		// so a vehicle lacking it raises no error.
 		for (int i = 0; i < PlayerVehicles.Instance.vehicles.Length; i++) {
-			GameObject spawnedCar = Instantiate(PlayerVehicles.Instance.vehicles[i].vehicle.gameObject, spawnTransform.position, spawnTransform.rotation)as GameObject;
+			GameObject spawnedCar = Instantiate(PlayerVehicles.Instance.vehicles[i].vehicle, spawnTransform.position, spawnTransform.rotation);
 
 			spawnedCar.SendMessage("DisableController", SendMessageOptions.DontRequireReceiver);
 			spawnedCar.SetActive(false);
@@ -242,8 +242,7 @@ public class MenuHandlerMainMenu : MonoBehaviour
 
 	public void StartScene()
 	{
-		string playerChooseLevelValue = PlayerPrefs.GetString("SceneIndex");
-		Application.LoadLevel(playerChooseLevelValue);
+		Application.LoadLevel(PlayerPrefs.GetString("SceneIndex"));
 	}
 	#endregion
 
@@ -286,7 +285,7 @@ public class MenuHandlerMainMenu : MonoBehaviour
 		}
 
 		spawnedPlayerVehicles[vehicleIndex].SetActive(true);
-		currentVehicle = spawnedPlayerVehicles[vehicleIndex].gameObject;
+		currentVehicle = spawnedPlayerVehicles[vehicleIndex];
 
 		buyThisVehicle.SetActive(false);
 		selectButton.SetActive(true);

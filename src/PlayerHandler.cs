@@ -55,8 +55,8 @@ public class PlayerHandler : MonoBehaviour {
 				overSpeedCoinsFloat += Time.deltaTime * 10;
 				overSpeedCoins = Mathf.CeilToInt (overSpeedCoinsFloat);
 			} else if (overSpeedCoins != 0) {
-				totalCoins += Mathf.CeilToInt (overSpeedCoins);
-				Viewport.Instance.ShowPoints (Mathf.CeilToInt (overSpeedCoins));
+				totalCoins += overSpeedCoins;
+				Viewport.Instance.ShowPoints (overSpeedCoins);
 				overSpeedCoins = 0;
 				overSpeedCoinsFloat = 0;
 			}
@@ -68,8 +68,8 @@ public class PlayerHandler : MonoBehaviour {
 				overSpeedCoinsFloat += Time.deltaTime * 10;
 				overSpeedCoins = Mathf.CeilToInt (overSpeedCoinsFloat);
 			} else if (overSpeedCoins != 0) {
-				totalCoins += Mathf.CeilToInt (overSpeedCoins);
-				Viewport.Instance.ShowPoints (Mathf.CeilToInt (overSpeedCoins));
+				totalCoins += overSpeedCoins;
+				Viewport.Instance.ShowPoints (overSpeedCoins);
 				overSpeedCoins = 0;
 				overSpeedCoinsFloat = 0;
 			}
@@ -95,7 +95,7 @@ public class PlayerHandler : MonoBehaviour {
 		if (totalEnergy < 0) {
 
 			// Pending overspeed coins are banked before the round ends, so they still count.
-			totalCoins += Mathf.CeilToInt (overSpeedCoins);
+			totalCoins += overSpeedCoins;
 			overSpeedCoins = 0;
 			overSpeedCoinsFloat = 0;
 
@@ -233,7 +233,7 @@ public class PlayerHandler : MonoBehaviour {
 		if (GameplayHandler.Instance)
 		if(GameplayHandler.Instance._gameType == GameplayHandler.GameType.highwayMode && col.gameObject.layer == LayerMask.NameToLayer("TrafficCar")) {
 
-			totalCoins += Mathf.CeilToInt (overSpeedCoins);
+			totalCoins += overSpeedCoins;
 			overSpeedCoins = 0;
 			overSpeedCoinsFloat = 0;
 
@@ -254,12 +254,11 @@ public class PlayerHandler : MonoBehaviour {
 		float distance = Vector3.Distance (new Vector3 (0f, transform.position.y, 0f), new Vector3 (0f, wheel.transform.position.y, 0f));
 
 		RaycastHit hit;
-		bool hitted = Physics.Raycast (wheel.transform.position, -Vector3.up, out hit, 10f);
-		if (hitted) {
+		if (Physics.Raycast (wheel.transform.position, -Vector3.up, out hit, 10f)) {
 			// Drops the car onto the ground: hit height + gap + wheel radius + half the suspension
 			// distance. Ground 0, gap 0.3, radius 0.35 and suspension 0.2 give y = 0.75. With no
 			// ground within 10 m the car stays put.
-			transform.position = new Vector3 (transform.position.x, hit.point.y + distance + (wheel.radius / 1f) + (wheel.suspensionDistance / 2f), transform.position.z);
+			transform.position = new Vector3 (transform.position.x, hit.point.y + distance + wheel.radius + (wheel.suspensionDistance / 2f), transform.position.z);
 		}
 	}
 		

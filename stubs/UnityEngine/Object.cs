@@ -29,7 +29,6 @@ namespace UnityEngine
 		public int layer;
 		public bool activeSelf { get; internal set; } = true;
 		public Transform transform => (Transform)components[0];
-		public GameObject gameObject => this;
 		public bool activeInHierarchy => inScene && !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
 		public GameObject(string name = "GameObject")
