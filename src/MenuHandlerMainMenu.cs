@@ -126,7 +126,7 @@ public class MenuHandlerMainMenu : MonoBehaviour
 		DisplayingUI ();
 	}
 
-	#region METHODS METHODS
+	#region MENU METHODS
 	/// <summary>
 	/// Hides every panel except the background and showroom, then shows activeMenu, which must not
 	/// be null.
@@ -215,10 +215,10 @@ public class MenuHandlerMainMenu : MonoBehaviour
 	#endregion
 
 	#region ARRANGE PLAY
-	public void SelectScene(string selectedLevelIndex)
+	public void SelectScene(string selectedSceneName)
 	{
 		// Kept as a string and later passed to LoadLevel(string), so it names a scene.
-		PlayerPrefs.SetString("SceneIndex", selectedLevelIndex);
+		PlayerPrefs.SetString("SceneIndex", selectedSceneName);
 	}
 
 	public void SelectMode(int selectedModeIndex)

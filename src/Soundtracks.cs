@@ -4,7 +4,7 @@ public class Soundtracks : MonoBehaviour {
 
 	AudioSource source;
 	public AudioClip[] clips;
-	int no;
+	int clipIndex;
 	private static Soundtracks _Instance;
 	public static Soundtracks Instance{
 		get{
@@ -33,11 +33,11 @@ public class Soundtracks : MonoBehaviour {
 
 		// Plays the clips in order and wraps to the first after the last.
 		if (!source.isPlaying && source.isActiveAndEnabled) {
-			source.clip = clips[no];
+			source.clip = clips[clipIndex];
 			source.Play ();
-			no++;
-			if (no == clips.Length)
-				no = 0;
+			clipIndex++;
+			if (clipIndex == clips.Length)
+				clipIndex = 0;
 		}
 
 	}
